@@ -1,0 +1,9 @@
+namespace Telvovio.General
+{
+    /// <summary>
+    /// Společný typ objektů knihovny. Nemá žádné členy.
+    /// </summary>
+    public interface IGObject
+    {
+    }
+}

@@ -69,7 +69,7 @@ namespace Telvovio.Desa.Server.Tests
             Assert.Contains("fileCheckSum=\"AQID\"", content);
 
             RDPackage[] rd = c.getRDProcessPackages(since);
-            Assert.Equal(packages.Select(p => p.idSIPVersion), rd.Select(p => p.idSIPVersion).OrderBy(i => i));
+            Assert.Equal(packages.Select(p => p.idSIPVersion).OrderBy(i => i), rd.Select(p => p.idSIPVersion).OrderBy(i => i));
             Assert.All(rd, p => Assert.Equal(GRDStateEnum.RD_ARCHIVE, c.VratEnumProRDState(p.rdState)));
             Assert.All(rd, p => Assert.Equal(GRDProcStateEnum.RDP_SELECT, c.VratEnumProRDProcState(p.rdProcState)));
         }

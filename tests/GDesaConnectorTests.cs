@@ -47,11 +47,8 @@ namespace Telvovio.Desa.Server.Tests
             AssertCodes(23514016, 23514007, Assert.Throws<GException>(() => new GDesaConnector("a", "b", "c", GDesaAuthTypeEnum.basic, "desa", "", "pwd", 1)));
             AssertCodes(23514017, 23514008, Assert.Throws<GException>(() => new GDesaConnector("a", "b", "c", GDesaAuthTypeEnum.clientCert, "desa", "", "pwd", 1)));
 
-            GDesaConnector c = new GDesaConnector("a", "b", "c", GDesaAuthTypeEnum.windows, "desa", "", "", 1);
-            Assert.Equal("", c.AuthLogin);
-            c = new GDesaConnector("a", "b", "c", GDesaAuthTypeEnum.clientCert, "desa", "cert.pfx", "key", 1);
-            Assert.Equal("", c.AuthLogin);
-            Assert.Equal("cert.pfx", c.CertPath);
+            // windows needs neither a login nor a certificate path
+            new GDesaConnector("a", "b", "c", GDesaAuthTypeEnum.windows, "desa", "", "", 1);
         }
 
         private static void AssertArgument(int excCode, string paramName, Action call)

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Text;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using Telvovio.General;
 
 namespace Telvovio.Desa.Server
@@ -1165,10 +1166,15 @@ namespace Telvovio.Desa.Server
             SipOutputWebReference.SIPOutputInterfaceService oserv; //DESA need authentication to initialize the web service. 
             oserv = new Telvovio.Desa.Server.SipOutputWebReference.SIPOutputInterfaceService();
             oserv.Url = this.SipOutputServiceUrl;
-            // Credentials come from AuthLogin and AuthPwd. Only the login/password branch of the
-            // constructor fills these; with windows or clientCert they are empty strings.
+            // Credentials come from AuthLogin and AuthPwd, which only the login/password branch of
+            // the constructor fills; windows sends the credentials of the account the caller runs
+            // under, and clientCert attaches the certificate from CertPath.
             NetworkCredential credentials = new NetworkCredential(this.AuthLogin, this.AuthPwd);
             oserv.Credentials = credentials;
+            if (this.m_TypAuth == GDesaAuthTypeEnum.windows)
+                oserv.UseDefaultCredentials = true;
+            else if (this.m_TypAuth == GDesaAuthTypeEnum.clientCert)
+                oserv.ClientCertificates.Add(new X509Certificate2(this.CertPath, this.CertPwd));
             oserv.AddAuthIntoHttpHeader = this.CreateAuthHeader;
 
             return oserv;
@@ -1186,6 +1192,10 @@ namespace Telvovio.Desa.Server
             obkopie.Url = this.SipSubmissionServiceUrl;
             NetworkCredential credentials = new NetworkCredential(this.AuthLogin, this.AuthPwd);
             obkopie.Credentials = credentials;
+            if (this.m_TypAuth == GDesaAuthTypeEnum.windows)
+                obkopie.UseDefaultCredentials = true;
+            else if (this.m_TypAuth == GDesaAuthTypeEnum.clientCert)
+                obkopie.ClientCertificates.Add(new X509Certificate2(this.CertPath, this.CertPwd));
             obkopie.AddAuthIntoHttpHeader = this.CreateAuthHeader;
 
             return obkopie;
@@ -1203,6 +1213,10 @@ namespace Telvovio.Desa.Server
             deadm.Url = this.DEAAdminServiceUrl;
             NetworkCredential credentials = new NetworkCredential(this.AuthLogin, this.AuthPwd);
             deadm.Credentials = credentials;
+            if (this.m_TypAuth == GDesaAuthTypeEnum.windows)
+                deadm.UseDefaultCredentials = true;
+            else if (this.m_TypAuth == GDesaAuthTypeEnum.clientCert)
+                deadm.ClientCertificates.Add(new X509Certificate2(this.CertPath, this.CertPwd));
             deadm.AddAuthIntoHttpHeader = this.CreateAuthHeader;
 
             return deadm;

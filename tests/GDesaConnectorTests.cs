@@ -1,7 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Telvovio.Desa.Server.DEAAdminWebReference;
 using Telvovio.Desa.Server.SipOutputWebReference;
@@ -145,6 +149,48 @@ namespace Telvovio.Desa.Server.Tests
                 listener.Stop();
                 Assert.Equal(on ? "Basic ZGVzYTpzZWNyZXQ=" : null, authorization);
             }
+        }
+
+        private static void Openssl(string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void ClientCert_IsPresentedToTheService()
+        {
+            // a self-signed certificate with its key, made by openssl, serves both ends
+            string path = Path.GetTempFileName();
+            Openssl("req -x509 -newkey rsa:2048 -nodes -subj /CN=desa-client -days 2 -keyout " + path + ".key -out " + path + ".crt");
+            Openssl("pkcs12 -export -in " + path + ".crt -inkey " + path + ".key -out " + path
+                + " -passout pass:certpwd -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            X509Certificate2 cert = new X509Certificate2(path, "certpwd");
+
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string url = "https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+            GDesaConnector c = new GDesaConnector(url, url, url, GDesaAuthTypeEnum.clientCert, "desa", path, "certpwd", 7);
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
+            Task call = Task.Run(() => Assert.Throws<GException>(() => c.getUsers()));
+
+            string presented;
+            using (TcpClient client = listener.AcceptTcpClient())
+            using (SslStream ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true))
+            {
+                ssl.AuthenticateAsServer(cert, true, SslProtocols.Tls12, false);
+                presented = ssl.RemoteCertificate?.GetCertHashString();
+            }
+            call.Wait();
+            listener.Stop();
+            ServicePointManager.ServerCertificateValidationCallback = null;
+            foreach (string file in new[] { path, path + ".key", path + ".crt" })
+                File.Delete(file);
+            Assert.Equal(cert.GetCertHashString(), presented);
         }
     }
 }

@@ -1187,18 +1187,18 @@ namespace Telvovio.Desa.Server
         private SipSubmissionWebReference.SIPSubmissionService GetSIPSubmissionServiceReference()
         {
             this.DoConnectTrace(1);
-            SipSubmissionWebReference.SIPSubmissionService obkopie;
-            obkopie = new Telvovio.Desa.Server.SipSubmissionWebReference.SIPSubmissionService();
-            obkopie.Url = this.SipSubmissionServiceUrl;
+            SipSubmissionWebReference.SIPSubmissionService sserv;
+            sserv = new Telvovio.Desa.Server.SipSubmissionWebReference.SIPSubmissionService();
+            sserv.Url = this.SipSubmissionServiceUrl;
             NetworkCredential credentials = new NetworkCredential(this.AuthLogin, this.AuthPwd);
-            obkopie.Credentials = credentials;
+            sserv.Credentials = credentials;
             if (this.m_TypAuth == GDesaAuthTypeEnum.windows)
-                obkopie.UseDefaultCredentials = true;
+                sserv.UseDefaultCredentials = true;
             else if (this.m_TypAuth == GDesaAuthTypeEnum.clientCert)
-                obkopie.ClientCertificates.Add(new X509Certificate2(this.CertPath, this.CertPwd));
-            obkopie.AddAuthIntoHttpHeader = this.CreateAuthHeader;
+                sserv.ClientCertificates.Add(new X509Certificate2(this.CertPath, this.CertPwd));
+            sserv.AddAuthIntoHttpHeader = this.CreateAuthHeader;
 
-            return obkopie;
+            return sserv;
         }
 
         /// <summary>

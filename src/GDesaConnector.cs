@@ -662,10 +662,9 @@ namespace Telvovio.Desa.Server
                 // Reading starts at the stream's current position. The reader is never disposed,
                 // so contentXML stays open and remains the caller's to close.
                 StreamReader reader = new StreamReader(contentXML);
-                // ASCIIEncoding.UTF8 is the inherited static Encoding.UTF8, so the text is
-                // re-encoded as UTF-8 with no byte order mark. StreamReader has already decoded
-                // it, using a byte order mark if one is present and UTF-8 otherwise.
-                byte[] sFileContentArray = ASCIIEncoding.UTF8.GetBytes(reader.ReadToEnd());
+                // The text is re-encoded as UTF-8 with no byte order mark. StreamReader has already
+                // decoded it, using a byte order mark if one is present and UTF-8 otherwise.
+                byte[] sFileContentArray = Encoding.UTF8.GetBytes(reader.ReadToEnd());
 
                 DEAAdminWebReference.DEAAdminInterfaceService deai = this.GetDEAAdminInterfaceServiceReference();
 
@@ -746,7 +745,7 @@ namespace Telvovio.Desa.Server
             {
                 this.m_sTrace = "init";
                 StreamReader reader = new StreamReader(contentXML);
-                byte[] sFileContentArray = ASCIIEncoding.UTF8.GetBytes(reader.ReadToEnd());
+                byte[] sFileContentArray = Encoding.UTF8.GetBytes(reader.ReadToEnd());
 
                 DEAAdminWebReference.DEAAdminInterfaceService deai = this.GetDEAAdminInterfaceServiceReference();
 
@@ -802,7 +801,7 @@ namespace Telvovio.Desa.Server
             {
                 this.m_sTrace = "init";
                 StreamReader reader = new StreamReader(contentXML);
-                byte[] sFileContentArray = ASCIIEncoding.UTF8.GetBytes(reader.ReadToEnd());
+                byte[] sFileContentArray = Encoding.UTF8.GetBytes(reader.ReadToEnd());
 
                 DEAAdminWebReference.DEAAdminInterfaceService deai = this.GetDEAAdminInterfaceServiceReference();
 

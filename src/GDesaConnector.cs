@@ -704,7 +704,7 @@ namespace Telvovio.Desa.Server
         }
 
         /// <summary>
-        /// Upload Nomenclature... doesn't return ImpporProblemStatus[], throws GNonFatalException instead.
+        /// Upload Nomenclature... doesn't return ImportProblemStatus[], throws GNonFatalException instead.
         /// </summary>
         /// <param name="validityFrom"></param>
         /// <param name="contentXML"></param>
@@ -713,7 +713,7 @@ namespace Telvovio.Desa.Server
             this.uploadNomenclatureX(validityFrom, System.DateTime.MinValue, contentXML);
         }
         /// <summary>
-        /// Upload Nomenclature... doesn't return ImpporProblemStatus[], throws GNonFatalException instead.
+        /// Upload Nomenclature... doesn't return ImportProblemStatus[], throws GNonFatalException instead.
         /// </summary>
         /// <param name="validityFrom"></param>
         /// <param name="validityTo"></param>
@@ -771,7 +771,7 @@ namespace Telvovio.Desa.Server
         }
 
         /// <summary>
-        /// Upload External Nomenclature... doesn't return ImpporProblemStatus[], throws GNonFatalException instead.
+        /// Upload External Nomenclature... doesn't return ImportProblemStatus[], throws GNonFatalException instead.
         /// </summary>
         /// <param name="contentXML"></param>
         public void uploadExternalNomenclatureX(Stream contentXML)
@@ -828,7 +828,7 @@ namespace Telvovio.Desa.Server
         }
 
         /// <summary>
-        /// Update Nomenclature... doesn't return ImpporProblemStatus[], throws GNonFatalException instead.
+        /// Update Nomenclature... doesn't return ImportProblemStatus[], throws GNonFatalException instead.
         /// </summary>
         /// <param name="validityFrom"></param>
         /// <param name="contentXML"></param>
